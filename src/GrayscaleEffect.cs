@@ -1,0 +1,17 @@
+using UnityEngine;
+
+[ExecuteInEditMode]
+[AddComponentMenu("Image Effects/Color Adjustments/Grayscale")]
+public class GrayscaleEffect : ImageEffectBase {
+	public Texture textureRamp;
+	public float rampOffset;
+	
+	// Called by camera to apply image effect
+	void OnRenderImage (RenderTexture source, RenderTexture destination) {
+		// The ramp texture and offset are pushed every frame, so Inspector edits take effect
+		// immediately.
+		material.SetTexture("_RampTex", textureRamp);
+		material.SetFloat("_RampOffset", rampOffset);
+		Graphics.Blit (source, destination, material);
+	}
+}
