@@ -58,9 +58,11 @@ public class BankNoteCollectionController : MonoBehaviour {
 		}
 
 		GameObject newBankNote = Instantiate (prefabBankNote) as GameObject;
+		newBankNote.SetActive (false);
 		newBankNote.GetComponent<BankNoteController>().currencyType = usingCurrency;
 		newBankNote.transform.SetParent (_usingParent);
 		_bankNotePool.Add(newBankNote);
+		newBankNote.SetActive (true);
 		return newBankNote;
 	}
 

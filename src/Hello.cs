@@ -8,6 +8,7 @@ using WebSocketSharp;
 public class Hello : MonoBehaviour
 {
 
+	public string vkbHost = "relay.example";
 	WebSocket _ws;
 
 	void Awake()
@@ -17,10 +18,11 @@ public class Hello : MonoBehaviour
 	// Use this for initialization
 	void Start ()
 	{
-		_ws = new WebSocket ("ws://relay.example");
+		_ws = new WebSocket ("ws://" + vkbHost);
 		_ws.OnOpen+= _onOpen;
 		_ws.OnError+= _onError;
 		_ws.OnMessage+= _onMessage;
+		_ws.OnClose+= _onClose;
 		_ws.Connect ();
 	}
 

@@ -145,6 +145,7 @@ public class InputProxy : MonoBehaviour  {
 			_ws.OnOpen+= _onOpen;
 			_ws.OnError+= _onError;
 			_ws.OnMessage+= _onMessage;
+			_ws.OnClose+= _onClose;
 			_ws.Connect ();
 		}
 	}
