@@ -108,7 +108,7 @@ public class InputProxy : MonoBehaviour  {
 
 	void _handleCommand(string[] cmd){
 		if(cmd.Length > 1){
-			if(cmd[1] == "kd"){
+			if(cmd[1] == "kd" && cmd.Length > 2){
 				if(cmd[2] == "73"){
 					_socketSavedV = 1f;
 					_socketSavedVClean = _refTime + pressSeg;
@@ -123,7 +123,7 @@ public class InputProxy : MonoBehaviour  {
 					_socketSavedHClean = _refTime + pressSeg;
 				}
 			}
-			if(cmd[1] == "hello"){
+			if(cmd[1] == "hello" && cmd.Length > 3){
 				Debug.Log("Connection Code is " + cmd[3]);
 			}
 		}
@@ -171,9 +171,6 @@ public class InputProxy : MonoBehaviour  {
 				}
 			}
 		}
-	}
-
-	void FixedUpdate () {
 		if(onLookForwardEvent != null && Input.GetKeyDown(KeyCode.Space)){
 			onLookForwardEvent();
 		}

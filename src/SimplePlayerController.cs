@@ -31,9 +31,13 @@ public class SimplePlayerController : MonoBehaviour {
 		float v = InputProxy.v;
 		float h = InputProxy.h;
 		float s = InputProxy.s;
+		_movement = Vector3.zero;
 		Move (v);
 		Turn (h);
 		Shift (s);
+		if(moving){
+			_body.MovePosition (transform.position + _movement);
+		}
 
 		// Read vq before checking hasVq, because the vq getter is what sets hasVq for this step.
 		Quaternion vq = InputProxy.vq;
@@ -45,12 +49,12 @@ public class SimplePlayerController : MonoBehaviour {
 	void Move (float v)
 	{
 		if(v > 0){
-			_body.MovePosition (transform.position + transform.forward * moveSpeed * Time.deltaTime);
+			_movement += transform.forward * moveSpeed * Time.deltaTime;
 			moving = true;
 		}else if(v < 0){
 			// Walking backward uses 0.75 of moveSpeed, so the default 6 gives 4.5 units per
 			// second.
-			_body.MovePosition (transform.position + transform.forward * moveSpeed * Time.deltaTime * -0.75F);
+			_movement += transform.forward * moveSpeed * Time.deltaTime * -0.75F;
 			moving = true;
 		}else{
 			moving = false;
@@ -74,10 +78,10 @@ public class SimplePlayerController : MonoBehaviour {
 		if(s != 0){
 			if(s > 0){
 				// Strafing uses 0.8 of moveSpeed, which is 4.8 units per second by default.
-				_body.MovePosition (transform.position + transform.right * moveSpeed * Time.deltaTime * 0.8f);
+				_movement += transform.right * moveSpeed * Time.deltaTime * 0.8f;
 				moving = true;
 			}else if(s < -0){
-				_body.MovePosition (transform.position + transform.right * moveSpeed * Time.deltaTime * -0.8F);
+				_movement += transform.right * moveSpeed * Time.deltaTime * -0.8F;
 				moving = true;
 			}
 		}
