@@ -68,7 +68,7 @@ public class SimplePlayerController : MonoBehaviour {
 			// rotateSpeed is in degrees per second, so the default turns 18 degrees of yaw each
 			// second.
 			_body.MoveRotation (transform.rotation * Quaternion.Euler (rotateSpeed * Time.deltaTime));
-			}else if(h < -0){
+			}else if(h < 0){
 			_body.MoveRotation (transform.rotation * Quaternion.Euler (rotateSpeed * Time.deltaTime * -1F));
 			}
 		}
@@ -80,7 +80,7 @@ public class SimplePlayerController : MonoBehaviour {
 				// Strafing uses 0.8 of moveSpeed, which is 4.8 units per second by default.
 				_movement += transform.right * moveSpeed * Time.deltaTime * 0.8f;
 				moving = true;
-			}else if(s < -0){
+			}else if(s < 0){
 				_movement += transform.right * moveSpeed * Time.deltaTime * -0.8F;
 				moving = true;
 			}
