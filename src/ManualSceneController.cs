@@ -24,8 +24,7 @@ public class ManualSceneController : MonoBehaviour {
 	}
 	
 	IEnumerator _loadScene(){ 
-		AsyncOperation async = Application.LoadLevelAsync (toSceneName);
-		yield return async;
+		yield return Application.LoadLevelAsync (toSceneName);
 	}
 
 	public float _loadingAlpha;

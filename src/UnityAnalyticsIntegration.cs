@@ -14,19 +14,17 @@ public class UnityAnalyticsIntegration : MonoBehaviour {
 		// This is the baseline for "last", so "last" counts seconds since this component started.
 		_startSeconds = Time.time;
 
-		string str = "inWelcome.enter";
 		var dicProperties = new Dictionary<string, System.Object>();
 		dicProperties.Add("startSeconds", _startSeconds);
 		dicProperties.Add("device", SystemInfo.deviceModel);
-		UnityAnalytics.CustomEvent(str, dicProperties);
+		UnityAnalytics.CustomEvent("inWelcome.enter", dicProperties);
 	}
 
 	void OnApplicationQuit() {
-		string str = "inWelcome.quitOrPause";
 		var dicProperties = new Dictionary<string, System.Object>();
 		dicProperties.Add("mode", "quit");
 		dicProperties.Add("last", Time.time - _startSeconds);
-		UnityAnalytics.CustomEvent(str, dicProperties);
+		UnityAnalytics.CustomEvent("inWelcome.quitOrPause", dicProperties);
 	}
 
 	/// <summary>
@@ -34,11 +32,10 @@ public class UnityAnalyticsIntegration : MonoBehaviour {
 	/// event.
 	/// </summary>
 	void OnApplicationPause (bool pauseStatus) {
-		string str = "inWelcome.quitOrPause";
 		var dicProperties = new Dictionary<string, System.Object>();
 		dicProperties.Add("mode", "pause");
 		dicProperties.Add("last", Time.time - _startSeconds);
-		UnityAnalytics.CustomEvent(str, dicProperties);
+		UnityAnalytics.CustomEvent("inWelcome.quitOrPause", dicProperties);
 	}
 	
 }
