@@ -28,11 +28,11 @@ public class BankNoteCollectionController : MonoBehaviour {
 		// in use.
 		_bankNotePool = new List<GameObject>();
 		for (int i=0; i < defaultPoolSize; i++) {
-			GameObject _bankNote = Instantiate (prefabBankNote) as GameObject;
-			_bankNote.transform.SetParent (_usingParent);
-			_bankNote.SetActive (false);
+			GameObject bankNote = Instantiate (prefabBankNote) as GameObject;
+			bankNote.transform.SetParent (_usingParent);
+			bankNote.SetActive (false);
 
-			_bankNotePool.Add (_bankNote);
+			_bankNotePool.Add (bankNote);
 		}
 
 		// The spawn height is the spawner's own y, overriding the Inspector value; notes appear
@@ -75,7 +75,7 @@ public class BankNoteCollectionController : MonoBehaviour {
 	}
 
 	private void fire () {
-		GameObject _note = useBankNote ();
-		_note.transform.position = new Vector3 (UnityEngine.Random.Range (this.transform.position.x - randomRange.x, this.transform.position.x + randomRange.x), UnityEngine.Random.Range (height - 1, height + 1), UnityEngine.Random.Range (this.transform.position.z - randomRange.y, this.transform.position.z + randomRange.y));
+		GameObject note = useBankNote ();
+		note.transform.position = new Vector3 (UnityEngine.Random.Range (this.transform.position.x - randomRange.x, this.transform.position.x + randomRange.x), UnityEngine.Random.Range (height - 1, height + 1), UnityEngine.Random.Range (this.transform.position.z - randomRange.y, this.transform.position.z + randomRange.y));
 	}
 }

@@ -31,21 +31,21 @@ public class ManualSceneController : MonoBehaviour {
 
 	IEnumerator _rollingLoading(){
 		float way = 1.0f;
-		float _dur = 2.0f;
+		float duration = 2.0f;
 		Image i = loadingImg.GetComponent<Image>();
 		// This loops until the scene change destroys this object.
 		while (true) {
 			if (way > 0f) {
-				// f rises by deltaTime/_dur each frame, so each fade lasts about 2 seconds. Alpha
+				// f rises by deltaTime/duration each frame, so each fade lasts about 2 seconds. Alpha
 				// goes from 1 to 0, then back to 1.
-				for (float f = 0f; f <= 1; f += Time.deltaTime / _dur) {
+				for (float f = 0f; f <= 1; f += Time.deltaTime / duration) {
 					i.color = new Color (1, 1, 1, Mathf.Lerp (1, 0, f));
 					yield return null;
 				}
 				way = -1.0f;
 				yield return null;
 			} else {
-				for (float f = 0f; f <= 1; f += Time.deltaTime / _dur) {
+				for (float f = 0f; f <= 1; f += Time.deltaTime / duration) {
 					i.color = new Color (1, 1, 1, Mathf.Lerp (0, 1, f));
 					yield return null;
 				}
